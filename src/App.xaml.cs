@@ -10,7 +10,6 @@ using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Remoting;
 using Extensions;
 using EPM2AlertList.ViewModel;
-using EasyPrinterManagerV2.View;
 using EasyPrinterManagerV2.Model.DeviceMgr;
 using System.Net;
 using System.Net.Security;

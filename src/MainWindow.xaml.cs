@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.Threading;
 using EPM2AlertList.Models;
 using EPM2AlertList.ViewModel;
-using EasyPrinterManagerV2.Model;
 using EasyPrinterManagerV2.Model.Common;
 using EasyPrinterManagerV2.Utils;
 

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using EPM2AlertList.Models;
 using EasyPrinterManagerV2.ViewModel.Common;
-using EasyPrinterManagerV2.View;
 using EPM2AlertList;
 using System.Runtime.CompilerServices;
 using Extensions;
