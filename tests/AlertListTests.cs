@@ -94,6 +94,16 @@ namespace EPM2AlertList.Tests
             Assert.All(shown, device => Assert.True(device.IsOffline));
         }
 
+        [Fact]
+        public void AlertSettingIsEnabledByErrorOrWarningAlerts()
+        {
+            WriteData("<IsEmailNotification>true</IsEmailNotification>", "");
+            Assert.False(Update().IsSettingEnabled());
+
+            WriteData("<IsWarningAlert>true</IsWarningAlert>", "");
+            Assert.True(Update().IsSettingEnabled());
+        }
+
         private static List<string> SendMail(string selection)
         {
             using (SmtpListener smtp = new SmtpListener())
