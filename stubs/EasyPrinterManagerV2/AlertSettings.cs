@@ -122,9 +122,8 @@ namespace EasyPrinterManagerV2.Model.AlertSettings
 
         public static void LoadDatabaseInLatestDuration()
         {
-            List<AlertLog> logs = ReadDatabase();
-            ulong latest = logs.Count > 0 ? logs.Max(log => log.AlertDateTime) : 0;
-            AlertLOG = logs.Where(log => log.AlertDateTime == latest).ToList();
+            ulong latest = GetLatestDuration();
+            AlertLOG = ReadDatabase().Where(log => log.AlertDateTime == latest).ToList();
         }
 
         private static List<AlertLog> ReadDatabase()
