@@ -118,9 +118,9 @@ namespace EPM2AlertList
         {
             try
             {
-                //Change SSL checks so that all checks pass
+                //Change SSL checks so that only certificates without errors pass
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(
-                    delegate { return true; }
+                    delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; }
                 );
             }
             catch (Exception exp)

@@ -130,6 +130,7 @@ namespace EPM2AlertList.ViewModel
                 this._AlertDevices = value;
 
                 AlertDeviceVM lastSelectedDevice = Instance.CurrentDevice;
+                Instance.CurrentDevice = null;
 
                 if (lastSelectedDevice != null)
                 {
