@@ -153,7 +153,7 @@ namespace EPM2AlertList.Models
 
     public class AlertDevices
     {
-        private string communiationPort;
+        private string communicationPort;
         private Device alertDevice = null;
         private List<AlertLog> logs = new List<AlertLog>();
 
@@ -175,7 +175,7 @@ namespace EPM2AlertList.Models
 
         public AlertDevices(string CommunicationPort)
         {
-            communiationPort = CommunicationPort;
+            communicationPort = CommunicationPort;
             alertDevice = new Device(CommunicationPort, false);
             alertDevice.Initialize(false);
         }
@@ -206,7 +206,7 @@ namespace EPM2AlertList.Models
 
         public bool Add(AlertLog log)
         {
-            if (log.Port == communiationPort)
+            if (log.Port == communicationPort)
             {
                 logs.Add(log);
                 return true;
