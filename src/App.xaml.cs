@@ -97,11 +97,10 @@ namespace EPM2AlertList
                 }
 
                 Process Current = Process.GetCurrentProcess();
-                var p = Process.GetProcessesByName(Current.ProcessName);
+                var processes = Process.GetProcessesByName(Current.ProcessName);
 
-                foreach (Process t in p)
+                foreach (Process app in processes)
                 {
-                    Process app = t;
                     if (app.Id != Current.Id)
                     {
                         // Restore the window!!

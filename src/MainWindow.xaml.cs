@@ -140,7 +140,6 @@ namespace EPM2AlertList
             ChannelServices.RegisterChannel(serverChannel, false);
 
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(AlertListParam), "alertListParam",WellKnownObjectMode.Singleton);
-            AlertListParam param = new AlertListParam();
             AlertListParam.AlertListUpdater += new AlertListParam.AlertListUpdateHandler(OnUpdateAlerts);
         }
 
@@ -157,7 +156,7 @@ namespace EPM2AlertList
             string calPath = string.Format("{0}\\EasyPrinterManagerV2.exe", AppConfiguration.EPMInstalledFolder);
             try
             {
-                string arg = string.Format(" /Go:PrinterAlert");
+                string arg = " /Go:PrinterAlert";
                 Process.Start(calPath, arg);
             }
             catch (Exception)

@@ -90,8 +90,7 @@ namespace EPM2AlertList.Models
                 // setting Time since the latest log
                 ulong latestLogTime, currentTime;
                 latestLogTime = AlertHistory.GetLatestDuration();
-                DateTime dateTimeUtc = (DateTime.UtcNow);
-                currentTime = (ulong)dateTimeUtc.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds;
+                currentTime = (ulong)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds;
 
                 if (currentTime - (ulong)(alertSettings.AlertSettings.AlertInterval * 60 * 2.5) > latestLogTime)
                 {

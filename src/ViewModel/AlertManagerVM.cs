@@ -200,7 +200,7 @@ namespace EPM2AlertList.ViewModel
                     Thread.Sleep(50);
                 }
                 
-                if ((false == alert.IsHidden))
+                if (false == alert.IsHidden)
                 {
                     if (false == alert.IsOffline)
                     {
@@ -211,8 +211,7 @@ namespace EPM2AlertList.ViewModel
 
                         try
                         {
-                            MemoryStream ms = new MemoryStream(alert.AlertDevice.DeviceInfomation.DeviceImage);
-                            alertViewModel.DeviceImage = ms;
+                            alertViewModel.DeviceImage = new MemoryStream(alert.AlertDevice.DeviceInfomation.DeviceImage);
                         }
                         catch (Exception)
                         {

@@ -16,8 +16,7 @@ namespace EPM2AlertList.Assets.Converter
 
             string result = value.AsExt((AlertDeviceVM Device) =>
             {
-                string AlertString = String.Format("{0} Alert(s) occured in the device with {1}", Device.Alerts.Count, Device.Port);
-                return AlertString;
+                return String.Format("{0} Alert(s) occured in the device with {1}", Device.Alerts.Count, Device.Port);
             });
 
             return result;

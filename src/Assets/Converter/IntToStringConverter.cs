@@ -10,7 +10,7 @@ namespace EPM2AlertList.Assets.Converter
             if (value == null)
                 return System.Windows.DependencyProperty.UnsetValue;
 
-            return value is int ? (int)value : System.Windows.DependencyProperty.UnsetValue;
+            return value is int ? value : System.Windows.DependencyProperty.UnsetValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
