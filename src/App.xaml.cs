@@ -122,7 +122,7 @@ namespace EPM2AlertList
                     delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; }
                 );
             }
-            catch (Exception exp)
+            catch (Exception)
             {
             }
         }
@@ -141,7 +141,7 @@ namespace EPM2AlertList
                 alertParam.SetTargetDevice();
 
             }
-            catch (Exception exp)
+            catch (Exception)
             {
             }  
         }

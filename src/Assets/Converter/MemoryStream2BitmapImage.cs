@@ -25,7 +25,7 @@ namespace EPM2AlertList.Assets.Converter
                 deviceImage.StreamSource = ms;
                 deviceImage.EndInit();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return OffLineDeviceImage;
             }
